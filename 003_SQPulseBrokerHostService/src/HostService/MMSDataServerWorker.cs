@@ -12,7 +12,7 @@ using SQPulseBrokerHostService.Pulse.Data;
 using SQPulseBrokerResources.Properties;
 using SQPulseBrokerUtilities;
 
-namespace HostService
+namespace SQPulseBrokerHostService.HostService
 {
 	public class MMSDataServerWorker : SQPulseBroker
 	{

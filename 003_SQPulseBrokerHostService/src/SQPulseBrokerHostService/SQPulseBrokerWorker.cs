@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.ServiceModel;
 using System.Threading;
 using Newtonsoft.Json;
 using SQPulseBrokerCommon;
@@ -689,6 +690,94 @@ namespace SQPulseBrokerHostService
 
                 logger.LogExit(methodNamespace);
                 return version;
+            }
+            catch (Exception ex)
+            {
+                logger.LogExit(methodNamespace);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// The status objects of the Pulse, DataServer and MMS Web workers; null until RunService
+        /// has created the workers.
+        /// </summary>
+        public List<MMSStatus> getStatus()
+        {
+            Type t = MethodBase.GetCurrentMethod().ReflectedType;
+            string methodNamespace = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, t != null ? t.FullName : string.Empty, MethodBase.GetCurrentMethod().Name);
+
+            try
+            {
+                logger.LogEnter(methodNamespace);
+                logger.LogExit(methodNamespace);
+                return StatusList;
+            }
+            catch (Exception ex)
+            {
+                logger.LogExit(methodNamespace);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// The available hubs in the form that MMS Web gets them.
+        /// </summary>
+        public List<PulseHub> getAvailableHubs()
+        {
+            Type t = MethodBase.GetCurrentMethod().ReflectedType;
+            string methodNamespace = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, t != null ? t.FullName : string.Empty, MethodBase.GetCurrentMethod().Name);
+
+            try
+            {
+                logger.LogEnter(methodNamespace);
+
+                List<PulseHub> hubs = mmsWebWorker.ConvertECHubsToMMSHubs(AvailableHubs);
+
+                logger.LogExit(methodNamespace);
+                return hubs;
+            }
+            catch (Exception ex)
+            {
+                logger.LogExit(methodNamespace);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// True when the DataServer answers getHubs; false on a DataServer fault or a communication
+        /// error.
+        /// </summary>
+        public bool verifyDataServer()
+        {
+            Type t = MethodBase.GetCurrentMethod().ReflectedType;
+            string methodNamespace = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, t != null ? t.FullName : string.Empty, MethodBase.GetCurrentMethod().Name);
+            DataServerWCFService.DataServerWCFServiceClient client = null;
+
+            try
+            {
+                logger.LogEnter(methodNamespace);
+
+                client = new DataServerWCFService.DataServerWCFServiceClient("wsHttp");
+                client.getHubs();
+                client.Close();
+
+                logger.LogExit(methodNamespace);
+                return true;
+            }
+            catch (FaultException<DataServerWCFService.DataServerFault> ex)
+            {
+                client.Abort();
+                logger.LogError(LogStrings.SQPulseBrokerDataServerUnavailable + " " + ex.Detail.Message);
+                logger.LogExit(methodNamespace);
+                return false;
+            }
+            catch (CommunicationException ex)
+            {
+                client.Abort();
+                logger.LogError(LogStrings.SQPulseBrokerDataServerCommunicationError + " " + ex.Message);
+                logger.LogExit(methodNamespace);
+                return false;
             }
             catch (Exception ex)
             {

@@ -150,6 +150,7 @@ namespace SQPulseBrokerHostService.MMSWeb
                         logger.LogExit(initMethod);
                         return;
                     }
+                    UpdateAssignedHubs(JsonConvert.DeserializeObject<List<PulseHub>>(postFetchResponse));
 				}
 				else
 				{
@@ -181,7 +182,7 @@ namespace SQPulseBrokerHostService.MMSWeb
 		/// Builds the list sent to MMS Web, using the hub name as both Name and UID. Returns null
 		/// for a null collection.
 		/// </summary>
-		private List<PulseHub> ConvertECHubsToMMSHubs(ConcurrentBag<MMSPulseHub> ecHubs)
+		public List<PulseHub> ConvertECHubsToMMSHubs(ConcurrentBag<MMSPulseHub> ecHubs)
 		{
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
 			var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);

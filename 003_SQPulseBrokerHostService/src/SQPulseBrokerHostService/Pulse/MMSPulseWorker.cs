@@ -65,7 +65,7 @@ namespace SQPulseBrokerHostService.Pulse
         /// Created in InitializeEdgeClient; every stream, group and proxy call below goes through
         /// it, so Initialize must create it first.
         /// </summary>
-        private EdgeClient EdgeClientManager;
+        private Core.EdgeClient EdgeClientManager;
 
         /// <summary>
         /// Default constructor for the MMSPulseWorker class.
@@ -315,7 +315,7 @@ namespace SQPulseBrokerHostService.Pulse
 
                 // Create the Edge Client Manager 
                 string configFile = "ec_pulse_consumer.ini";
-                string filePath = string.Format("{0}{1}", AppDomain.CurrentDomain.BaseDirectory, configFile);
+                string filePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, configFile);
                 logger.LogInfo("[PULSE] Initialize Edge Client Start: " + filePath);
                 InitializeEdgeClient(filePath);
                 logger.LogInfo("[PULSE] Initialize Edge Client End");
@@ -563,7 +563,7 @@ namespace SQPulseBrokerHostService.Pulse
                 
                 //Create the Manager and read in config file
                 this.logger.LogInfo("[PULSE] Reading from Edge Client Path: " + configPath);
-                EdgeClientManager = new EdgeClient();
+                EdgeClientManager = new Core.EdgeClient();
                 EdgeClientManager.Init(configPath);
 
                 this.logger.LogExit(apiName);

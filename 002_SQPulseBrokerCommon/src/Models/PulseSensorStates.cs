@@ -1,0 +1,7 @@
+namespace SQPulseBrokerCommon.Models
+{
+	public enum PulseSensorStates
+	{
+		Ok
+	}
+}
