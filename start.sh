@@ -4,7 +4,7 @@
 # Stop: kill $(cat /tmp/SQPulseBroker.lock)   (SIGTERM runs OnStop; the stand-ins end with it)
 set -e
 cd "$(dirname "$0")"
-dotnet build SQPulseBroker.sln -v q -nologo
+dotnet build SQPulseBroker.sln -nologo -v q -clp:ErrorsOnly
 mono stubs/DataServer/bin/Debug/net48/DataServer.exe &
 mono stubs/MMSWeb/bin/Debug/net48/MMSWeb.exe "$@" &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
