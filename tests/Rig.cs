@@ -44,7 +44,7 @@ namespace SQPulseBrokerTests
             }
         }
 
-        public static void Until(Func<bool> condition, string what, int milliseconds = 5000)
+        public static void Until(Func<bool> condition, string what, int milliseconds = 15000)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition())

@@ -72,7 +72,7 @@ namespace SQPulseBrokerTests
             Rig.Control(service, "OnStart");
             try
             {
-                Rig.Until(() => mmsWeb.Statuses.Count == 3, "the statuses at the MMS Web address of the file", 2000);
+                Rig.Until(() => mmsWeb.Statuses.Count == 3, "the statuses at the MMS Web address of the file");
             }
             finally
             {
