@@ -47,9 +47,9 @@ namespace DataServer
                 foreach (HubData hub in loaded)
                 {
                     hubs[hub.hubGuid] = hub;
-                    Console.WriteLine("loadHubs: hub {0} with {1} sensors", hub.hubGuid, hub.sensorData.Count);
                 }
-                Console.WriteLine("loadHubs: {0} hubs loaded, {1} stored", loaded.Count, hubs.Count);
+                Console.WriteLine("loadHubs: {0} hubs loaded [{1}], {2} stored", loaded.Count,
+                    string.Join(", ", loaded.Select(h => h.hubGuid + " with " + h.sensorData.Count + " sensors")), hubs.Count);
             }
         }
 
@@ -62,21 +62,12 @@ namespace DataServer
             lock (sync)
             {
                 HashSet<Guid> sensors = new HashSet<Guid>(hubs.Values.SelectMany(h => h.sensorData).Select(s => s.sensorGuid));
-                int notSaved = 0;
-                foreach (PulseMeasurement measurement in measurements)
-                {
-                    if (sensors.Contains(measurement.sensorGuid) && measurementKeys.Add(Tuple.Create(measurement.sensorGuid, measurement.measurementTime)))
-                    {
-                        Measurements.Add(measurement);
-                        Console.WriteLine("addPulseMeasurementBatch: sensor {0} {1:s} value {2} state {3}", measurement.sensorGuid, measurement.measurementTime, measurement.measuredValue, measurement.sensorState);
-                    }
-                    else
-                    {
-                        notSaved++;
-                    }
-                }
-                Console.WriteLine("addPulseMeasurementBatch: {0} received, {1} not saved, {2} stored", measurements.Count, notSaved, Measurements.Count);
-                return notSaved;
+                List<PulseMeasurement> saved = measurements
+                    .Where(m => sensors.Contains(m.sensorGuid) && measurementKeys.Add(Tuple.Create(m.sensorGuid, m.measurementTime))).ToList();
+                Measurements.AddRange(saved);
+                Console.WriteLine("addPulseMeasurementBatch: {0} received, {1} not saved, {2} stored [{3}]", measurements.Count, measurements.Count - saved.Count, Measurements.Count,
+                    string.Join(", ", saved.Select(m => string.Format("sensor {0} at {1:s}: {2} state {3}", m.sensorGuid, m.measurementTime, m.measuredValue, m.sensorState))));
+                return measurements.Count - saved.Count;
             }
         }
 
