@@ -23,13 +23,6 @@ namespace Core.TypeSystem
     /// </summary>
     public class StreamType
     {
-        public string Name { get; private set; }
-
-        internal StreamType(string name)
-        {
-            Name = name;
-        }
-
         public StreamType GetLatest()
         {
             return this;
@@ -42,7 +35,7 @@ namespace Core.TypeSystem
 
         public StreamType Get(string name)
         {
-            return types.GetOrAdd(name, n => new StreamType(n));
+            return types.GetOrAdd(name, n => new StreamType());
         }
     }
 
