@@ -707,17 +707,9 @@ namespace SQPulseBrokerHostService
             Type t = MethodBase.GetCurrentMethod().ReflectedType;
             string methodNamespace = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, t != null ? t.FullName : string.Empty, MethodBase.GetCurrentMethod().Name);
 
-            try
-            {
-                logger.LogEnter(methodNamespace);
-                logger.LogExit(methodNamespace);
-                return StatusList;
-            }
-            catch (Exception ex)
-            {
-                logger.LogExit(methodNamespace);
-                throw;
-            }
+            logger.LogEnter(methodNamespace);
+            logger.LogExit(methodNamespace);
+            return StatusList;
         }
 
         /// <summary>
