@@ -60,6 +60,7 @@ namespace SQPulseBrokerTests
                 Rig.Until(() => rig.DataServer.Events.Count == 1, "the event at the DataServer");
                 Assert.Equal("Crash", rig.DataServer.Events[0].EventDescription);
                 Assert.Equal("d", rig.DataServer.Events[0].Param3);
+                Rig.Until(() => hub.EventStream.eventList.Count == 1, "the event in memory");
                 Assert.Equal(7, hub.EventStream.eventList.Single().EventID);
             }
         }
