@@ -107,6 +107,7 @@ namespace SQPulseBrokerTests
                 SensorSettings settings = client.getSensorSettings(new List<Guid> { guid, Guid.NewGuid() }).Single();
                 Assert.Equal(35f, settings.CriticalTolerance.HighValue);
                 Assert.Equal("temp_sensor_1", settings.Name);
+                Rig.Until(() => client.getEventData(Rig.HubId) != null, "the event");
                 Assert.Equal(7, client.getEventData(Rig.HubId).Single().EventID);
                 Assert.False(string.IsNullOrEmpty(client.getVersion().Version));
                 Assert.Equal(new[] { "Pulse", "DataServer", "MMS Web" }, client.getStatus().Select(s => s.Name));
