@@ -38,7 +38,7 @@ namespace SQPulseBrokerTests
         }
 
         [Fact]
-        public void AnUnparseableSensorIdAbandonsTheBatch()
+        public void AnUnparseableSensorIdIsLeftOutOfTheBatch()
         {
             using (PulseRig rig = new PulseRig())
             {
@@ -49,14 +49,14 @@ namespace SQPulseBrokerTests
                 worker.CurrentPulseData.Enqueue(new MMSPulseData { SensorID = rig.Sensor("Light").UID, Value = 1, TimeStamp = "2026-12-14T10:00:00", Status = 0 });
                 worker.CurrentPulseData.Enqueue(new MMSPulseData { SensorID = "not a guid", Value = 2, TimeStamp = "2026-12-14T10:00:00", Status = 0 });
 
-                Assert.Equal(2, worker.sendToDataServerBatch());
-                Assert.Empty(rig.DataServer.Measurements);
+                Assert.Equal(1, worker.sendToDataServerBatch());
+                Assert.Equal(1.0, rig.DataServer.Measurements.Single().measuredValue);
                 worker.Close();
             }
         }
 
         [Fact]
-        public void AFailedHubUpdateEmptiesTheWorkingQueueAndSetsTheErrorStatus()
+        public void AnUnreachableDataServerEmptiesTheWorkingQueueSetsTheErrorStatusAndSavesNothing()
         {
             ConcurrentQueue<MMSPulseData> queue = new ConcurrentQueue<MMSPulseData>();
             queue.Enqueue(new MMSPulseData { SensorID = System.Guid.NewGuid().ToString(), Value = 1, TimeStamp = "2026-12-14T10:00:00", Status = 0 });
@@ -68,6 +68,8 @@ namespace SQPulseBrokerTests
             Assert.Empty(queue);
             Assert.Empty(worker.CurrentPulseData);
             Assert.Equal("[ERROR] Unable to update Hubs with DataServer", worker.Status.LastKnownStatus);
+            worker.CurrentPulseData.Enqueue(new MMSPulseData { SensorID = System.Guid.NewGuid().ToString(), Value = 1, TimeStamp = "2026-12-14T10:00:00", Status = 0 });
+            Assert.Equal(0, worker.sendToDataServerBatch());
             worker.Close();
         }
     }

@@ -143,9 +143,8 @@ namespace SQPulseBrokerHostService.HostService
 			//Create the Data Server Client proxy 
 			SQPulseBrokerHostService.DataServerWCFService.DataServerWCFServiceClient wcfProxy = null;
 
-			// Captured before anything is dequeued. Every failure path returns this original queue
-			// size instead of a saved count.
-			int dataServerErrorCount = CurrentPulseData.Count;
+			// What every failure path returns: the number of items saved, none.
+			int dataServerErrorCount = 0;
 
 			try
 			{
@@ -173,9 +172,8 @@ namespace SQPulseBrokerHostService.HostService
 
 					// Add sensor guid
 					Guid sensorGuid;
-					// One unparseable sensor id abandons the whole batch before anything is sent.
-					// Samples already dequeued are dropped, and the rest are cleared by
-					// processData.
+					// A sample with an unparseable sensor id is left out; the rest of the batch is
+					// still sent.
 					if (Guid.TryParse(inSample.SensorID, out sensorGuid))
 					{
 						outSample.sensorGuid = sensorGuid;
@@ -183,9 +181,7 @@ namespace SQPulseBrokerHostService.HostService
 					else
 					{
 						logger.LogError("[ERROR] [DATASERVER] Unable to convert Sensor GUID to DataServer GUID: " + inSample.SensorID);
-						wcfProxy.Close();
-						logger.LogExit(enterLogger);
-						return dataServerErrorCount;
+						continue;
 					}
 
 					pulseData.Add(outSample);
