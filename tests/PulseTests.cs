@@ -94,7 +94,7 @@ namespace SQPulseBrokerTests
         }
 
         [Fact]
-        public void SettingsFollowTheSensorTypeAndCountOnlyWhenTheirSumIsPositive()
+        public void SettingsFollowTheSensorTypeAndCountOnceAnyLimitIsSet()
         {
             using (PulseRig rig = new PulseRig())
             {
@@ -109,7 +109,8 @@ namespace SQPulseBrokerTests
                 Assert.Equal(new[] { 0f, 2f, 0f, 4f }, new[] { crash.WarningTolerance.LowValue, crash.WarningTolerance.HighValue, crash.CriticalTolerance.LowValue, crash.CriticalTolerance.HighValue });
                 Assert.True(crash.SettingsValid());
                 Rig.Until(() => rig.Sensor("Temperature").WarningTolerance.LowValue == -10f, "the temperature settings");
-                Assert.False(rig.Sensor("Temperature").SettingsValid());
+                Assert.True(rig.Sensor("Temperature").SettingsValid());
+                Assert.False(rig.Sensor("Pressure").SettingsValid());
             }
         }
 

@@ -152,19 +152,23 @@ namespace SQPulseBrokerHostService.Pulse
             {
                 logger.LogEnter(logFormat);
                 var outData = new MMSPulseData();
-                outData.Value = Data.Value;
-                outData.TimeStamp = Data.TimeStamp;
-                outData.Status = Data.Status;
-                outData.HubName = Data.HubName;
-                outData.SensorName = Data.SensorName;
-                outData.SensorType = Data.SensorType;
-                outData.SensorID = Data.SensorID;
-                // The copy keeps the dirty flag, then the live flag is cleared, so each normal
-                // reading is reported dirty to exactly one caller.
-                outData.IsDirty = Data.IsDirty;
-                if (Data.IsDirty)
+                // Locked against UpdateValues, so no reading lands between the copy and the clear.
+                lock (Data)
                 {
-                    Data.IsDirty = false;
+                    outData.Value = Data.Value;
+                    outData.TimeStamp = Data.TimeStamp;
+                    outData.Status = Data.Status;
+                    outData.HubName = Data.HubName;
+                    outData.SensorName = Data.SensorName;
+                    outData.SensorType = Data.SensorType;
+                    outData.SensorID = Data.SensorID;
+                    // The copy keeps the dirty flag, then the live flag is cleared, so each normal
+                    // reading is reported dirty to exactly one caller.
+                    outData.IsDirty = Data.IsDirty;
+                    if (Data.IsDirty)
+                    {
+                        Data.IsDirty = false;
+                    }
                 }
 
                 logger.LogExit(logFormat);
@@ -287,9 +291,8 @@ namespace SQPulseBrokerHostService.Pulse
         }
 
         /// <summary>
-        /// Settings count as loaded when the six limits sum to more than zero; all zero means
-        /// nothing was read. Negative limits can cancel out, e.g. warning low -10 and high 10 sum
-        /// to 0 and read as invalid.
+        /// Settings count as loaded when any of the six limits is not zero; all zero means nothing
+        /// was read. Negative limits count too, e.g. warning low -10 and high 10.
         /// </summary>
         public bool SettingsValid()
         {
@@ -299,8 +302,8 @@ namespace SQPulseBrokerHostService.Pulse
             try
             {
                 logger.LogEnter(logFormat);
-                var count = WarningTolerance.LowValue + WarningTolerance.HighValue + CriticalTolerance.LowValue +
-                            CriticalTolerance.HighValue + SwingTolerance.LowValue + SwingTolerance.HighValue;
+                var count = Math.Abs(WarningTolerance.LowValue) + Math.Abs(WarningTolerance.HighValue) + Math.Abs(CriticalTolerance.LowValue) +
+                            Math.Abs(CriticalTolerance.HighValue) + Math.Abs(SwingTolerance.LowValue) + Math.Abs(SwingTolerance.HighValue);
                 logger.LogExit(logFormat);
                 return (count > 0);
             }
@@ -367,10 +370,13 @@ namespace SQPulseBrokerHostService.Pulse
                 {
                     // A normal reading replaces the latest value and sets the dirty flag that
                     // GetCurrentData consumes.
-                    Data.Value = tempData.Value;
-                    Data.TimeStamp = tempData.TimeStamp;
-                    Data.Status = tempData.Status;
-                    Data.IsDirty = true;
+                    lock (Data)
+                    {
+                        Data.Value = tempData.Value;
+                        Data.TimeStamp = tempData.TimeStamp;
+                        Data.Status = tempData.Status;
+                        Data.IsDirty = true;
+                    }
                 }
                 logger.LogPulseInfo("[PULSE-DATA] " + Type + " Value (" + Name + "): " + tempData.Value + ", TimeStamp: " + tempData.TimeStamp +
                                             ", Status: " + tempData.Status);
