@@ -45,7 +45,8 @@ namespace SQPulseBrokerHostService.Pulse
         protected StreamSubscription HeartBeatStreamSubscriptionHandle { get; set; }
         /// <summary>
         /// Written from the heartbeat subscription callback and read and pruned by processData on
-        /// the worker thread; List&lt;string&gt; has no locking of its own.
+        /// the worker thread; List&lt;string&gt; has no locking of its own, so both lock it, and
+        /// PulseHubProcessedIDList with it.
         /// </summary>
         private List<string> PulseHubIDList { get; set; }
         private int totalHubsFound { get; set; }
@@ -409,6 +410,7 @@ namespace SQPulseBrokerHostService.Pulse
 
 
                 //Check for all new heartbeats
+                lock (PulseHubIDList)
                 foreach (string hubID in PulseHubIDList)
                 {
   
@@ -440,6 +442,7 @@ namespace SQPulseBrokerHostService.Pulse
                 }
                 
                 //Remove all unique hubs from the original list
+                lock (PulseHubIDList)
                 if(PulseHubIDList.Count > 0)
                 {
                     foreach (string hubID in PulseHubProcessedIDList)
@@ -794,19 +797,24 @@ namespace SQPulseBrokerHostService.Pulse
                             return;
                         }
 
-                        // Checked first so that hubs already resolved cost nothing on each
-                        // heartbeat.
-                        if (PulseHubProcessedIDList.Contains(ID))
+                        // Both checks and the add run under the lists' lock, so processData moves
+                        // no id between them meanwhile.
+                        lock (PulseHubIDList)
                         {
-                              return;
-                         }
+                            // Checked first so that hubs already resolved cost nothing on each
+                            // heartbeat.
+                            if (PulseHubProcessedIDList.Contains(ID))
+                            {
+                                  return;
+                             }
                         
-                        //Add the hub to the ID list to be processed if it doesn't exist already
-                        if (!PulseHubIDList.Contains(ID))
-                        {
-                            //This takes a couple heartbeats to get the clientinfo
-                            logger.LogInfo("[PULSE] Adding new Client ID: " + ID);
-                            addClient(ID);
+                            //Add the hub to the ID list to be processed if it doesn't exist already
+                            if (!PulseHubIDList.Contains(ID))
+                            {
+                                //This takes a couple heartbeats to get the clientinfo
+                                logger.LogInfo("[PULSE] Adding new Client ID: " + ID);
+                                addClient(ID);
+                            }
                         }
 
                     }
