@@ -126,9 +126,8 @@ namespace SQPulseBrokerHostService.MMSWeb
                 }
                 using (var responseStream = response.GetResponseStream())
                 {
-                    // Reads the body with the system default encoding, not the charset declared by
-                    // the response.
-                    using (var reader = new StreamReader(responseStream, Encoding.Default))
+                    // Reads the body as UTF-8, the encoding of JSON.
+                    using (var reader = new StreamReader(responseStream, Encoding.UTF8))
                     {
                         recurlyResponse = reader.ReadToEnd().Trim();
                     }
