@@ -53,13 +53,12 @@ namespace SQPulseBrokerUtilities
                 logger.LogEnter(functionName);
 
                 // FileMode.Create truncates an existing file, so a failure inside WriteObject can
-                // leave a partial or empty settings file.
-                FileStream writer = new FileStream(filePath, FileMode.Create);
-                DataContractSerializer ser = new DataContractSerializer(typeof(SQPulseBrokerFileSettings));
-                ser.WriteObject(writer, this);
-                // Reached only on success; if WriteObject throws, the stream stays open until it
-                // is finalized.
-                writer.Close();
+                // leave a partial or empty settings file. The stream is closed on every path.
+                using (FileStream writer = new FileStream(filePath, FileMode.Create))
+                {
+                    DataContractSerializer ser = new DataContractSerializer(typeof(SQPulseBrokerFileSettings));
+                    ser.WriteObject(writer, this);
+                }
 
                 logger.LogExit(functionName);
             }
@@ -78,15 +77,18 @@ namespace SQPulseBrokerUtilities
             {
                 logger.LogEnter(functionName);
 
-                FileStream reader = new FileStream(filePath, FileMode.Open);
-                // Default quotas apply, which limit the size and depth of the XML this reader
-                // accepts.
-                XmlDictionaryReader xdr = XmlDictionaryReader.CreateTextReader(reader, new XmlDictionaryReaderQuotas());
-                DataContractSerializer ser = new DataContractSerializer(typeof(SQPulseBrokerFileSettings));
-                // The true argument makes ReadObject check that the root element matches this data
-                // contract, so a file for another type throws.
-                SQPulseBrokerFileSettings temp = (SQPulseBrokerFileSettings)ser.ReadObject(xdr, true);
-                reader.Close();
+                SQPulseBrokerFileSettings temp;
+                // The stream is closed on every path, a file that fails to read included.
+                using (FileStream reader = new FileStream(filePath, FileMode.Open))
+                {
+                    // Default quotas apply, which limit the size and depth of the XML this reader
+                    // accepts.
+                    XmlDictionaryReader xdr = XmlDictionaryReader.CreateTextReader(reader, new XmlDictionaryReaderQuotas());
+                    DataContractSerializer ser = new DataContractSerializer(typeof(SQPulseBrokerFileSettings));
+                    // The true argument makes ReadObject check that the root element matches this data
+                    // contract, so a file for another type throws.
+                    temp = (SQPulseBrokerFileSettings)ser.ReadObject(xdr, true);
+                }
 
                 // Values are copied member by member from a temporary object, because the
                 // serializer cannot fill the current instance in place.
