@@ -10,5 +10,5 @@ mono stubs/MMSWeb/bin/Debug/net48/MMSWeb.exe "$@" &
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 sleep 2
 rm -f /tmp/SQPulseBroker.lock
-cd 003_SQPulseBrokerHostService/bin/Debug/net48
+cd SQPulseBrokerHostService/bin/Debug/net48
 mono-service --no-daemon -l:/tmp/SQPulseBroker.lock SQPulseBrokerHostService.exe
