@@ -66,7 +66,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				List<SensorSettings> data = ( (ISQPulseBrokerService)windowsService ).getSensorSettings( sensorGuids );
+				List<SensorSettings> data = windowsService.getSensorSettings( sensorGuids );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );
@@ -102,7 +102,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				List<SensorState> data = ( (ISQPulseBrokerService)windowsService ).getSensorStates( sensorGuids );
+				List<SensorState> data = windowsService.getSensorStates( sensorGuids );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );
@@ -132,7 +132,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				List<MMSStatus> data = ( (ISQPulseBrokerService)windowsService ).getStatus( );
+				List<MMSStatus> data = windowsService.getStatus( );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );
@@ -162,7 +162,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				List<PulseHub> data = ( (ISQPulseBrokerService)windowsService ).getAvailableHubs( );
+				List<PulseHub> data = windowsService.getAvailableHubs( );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );
@@ -193,7 +193,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				List<MMSPulseEvent> data = ( (ISQPulseBrokerService)windowsService ).getEventData( hubID );
+				List<MMSPulseEvent> data = windowsService.getEventData( hubID );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );
@@ -223,7 +223,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				MMSPulseVersion data = ( (ISQPulseBrokerService)windowsService ).getVersion( );
+				MMSPulseVersion data = windowsService.getVersion( );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );
@@ -253,7 +253,7 @@ namespace SQPulseBrokerWCFService
 				logger.LogEnter( methodName );
 
 				logger.LogServiceAPIEnter( methodName );
-				bool data = ( (ISQPulseBrokerService)windowsService ).verifyDataServer( );
+				bool data = windowsService.verifyDataServer( );
 				logger.LogServiceAPIExit( methodName );
 
 				logger.LogExit( methodName );

@@ -167,7 +167,7 @@ namespace SQPulseBrokerHostService.HostService
 					{
 						measuredValue = Convert.ToDouble(inSample.Value),
 						measurementTime = timeStamp,
-						sensorState = Convert.ToInt32(inSample.Status)
+						sensorState = inSample.Status
 					};
 
 					// Add sensor guid

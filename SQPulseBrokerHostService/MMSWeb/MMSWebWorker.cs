@@ -212,7 +212,7 @@ namespace SQPulseBrokerHostService.MMSWeb
 						                   	{
 						                   		Name = ecSensor.Name,
 						                   		SensorType = ecSensor.Type,
-						                   		UID = ecSensor.UID == null ? Convert.ToString(sensorNumber++) : Convert.ToString(ecSensor.UID)
+						                   		UID = ecSensor.UID == null ? Convert.ToString(sensorNumber++) : ecSensor.UID
 						                   	};
                         mmsWebHub.PulseSensors.Add(mmsWebSensor);
 					}
