@@ -395,20 +395,17 @@ namespace SQPulseBrokerHostService
                 // assignment runs even when the worker is null.
                 if (!pulseThreadAlive())
                 {
-                    string status = "[ERROR: Pulse module has exited]";
-                    pulseWorker.Status.LastKnownStatus = status;
+                    pulseWorker.Status.LastKnownStatus = "[ERROR: Pulse module has exited]";
                 }
 
                 if (!dataServerThreadAlive())
                 {
-                    string status = "[ERROR: DataServer module has exited]";
-                    dataServerWorker.Status.LastKnownStatus = status;
+                    dataServerWorker.Status.LastKnownStatus = "[ERROR: DataServer module has exited]";
                 }
 
                 if (!mmsWebThreadAlive())
                 {
-                    string status = "[ERROR: MMS Web module has exited]";
-                    mmsWebWorker.Status.LastKnownStatus = status;
+                    mmsWebWorker.Status.LastKnownStatus = "[ERROR: MMS Web module has exited]";
                 }
 
                 logger.LogInfo("Current Status:");
@@ -432,8 +429,7 @@ namespace SQPulseBrokerHostService
                 // status.
                 if (!rh.Fetch(path, out receivedJSON, "POST", json))
                 {
-                    string ErrorString = "[ERROR] POST of Status values failed.";
-                    logger.LogError(ErrorString, null);
+                    logger.LogError("[ERROR] POST of Status values failed.", null);
                 }
 
                 logger.LogExit(methodNamespace);

@@ -425,8 +425,7 @@ namespace SQPulseBrokerHostService.HostService
 					CurrentPulseData.Clear();
 
 					// Append the status progress log for interactive GUI.
-					const string statusString = "[ERROR] Unable to update Hubs with DataServer";
-					Status.LastKnownStatus = statusString;
+					Status.LastKnownStatus = "[ERROR] Unable to update Hubs with DataServer";
 					logger.LogError("[ERROR] [DATASERVER] Unable to update Hubs with DataServer");
 					logger.LogExit(enterLogger);
 					return;

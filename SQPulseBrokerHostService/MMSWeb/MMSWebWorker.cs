@@ -154,8 +154,7 @@ namespace SQPulseBrokerHostService.MMSWeb
 				}
 				else
 				{
-					var errorDescription = "[ERROR] [WEB] No HUB data found to send to MMS Web";
-					logger.LogError(errorDescription);
+					logger.LogError("[ERROR] [WEB] No HUB data found to send to MMS Web");
 				}
 
 				// Also reached when there is no hub data, so the status reads "[OK]" right after
