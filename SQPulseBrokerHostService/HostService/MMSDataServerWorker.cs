@@ -59,13 +59,13 @@ namespace SQPulseBrokerHostService.HostService
 		/// <param name="configuration">Service Configuration contains the Data Server processing interval</param>
 		public void Initialize(SQPulseBrokerSettings settings, ConcurrentBag<MMSPulseHub> availableHubs, ConcurrentQueue<MMSPulseData> data, PulseConfig configuration)
 		{
-			string enterLogger = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
+			string methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
 				MethodBase.GetCurrentMethod().ReflectedType != null ? MethodBase.GetCurrentMethod().ReflectedType.FullName : string.Empty,
 				MethodBase.GetCurrentMethod().Name);
 
 			try
 			{
-				logger.LogEnter(enterLogger);
+				logger.LogEnter(methodName);
 
 				// Seconds to milliseconds; for example, 2.5 becomes 2500. processData replaces
 				// this after the first cycle.
@@ -81,14 +81,14 @@ namespace SQPulseBrokerHostService.HostService
 
 				this.Status.LastKnownStatus = "[OK] Initialize success";
 
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 			}
 
 			catch (Exception)
 			{
 				// Status is set before rethrowing so the operator display shows the failure.
 				this.Status.LastKnownStatus = "[ERROR] Initialize Error";
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}
@@ -100,13 +100,13 @@ namespace SQPulseBrokerHostService.HostService
 		//When queried, report the worker's status.
 		public void RunService()
 		{
-			string enterLogger = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
+			string methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
 				MethodBase.GetCurrentMethod().ReflectedType != null ? MethodBase.GetCurrentMethod().ReflectedType.FullName : string.Empty,
 				MethodBase.GetCurrentMethod().Name);
 
 			try
 			{
-				logger.LogEnter(enterLogger);
+				logger.LogEnter(methodName);
 
 				//Loop to process the stored data at the specified intervals
 				while (!ExitRequested)
@@ -120,11 +120,11 @@ namespace SQPulseBrokerHostService.HostService
 					// interval plus processing time.
 					Thread.Sleep(timerIntervalInMilliseconds);
 				}
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 			}
 			catch (Exception)
 			{
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}
@@ -136,7 +136,7 @@ namespace SQPulseBrokerHostService.HostService
 		/// <returns></returns>
 		public int sendToDataServerBatch()
 		{
-			string enterLogger = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
+			string methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
 				MethodBase.GetCurrentMethod().ReflectedType != null ? MethodBase.GetCurrentMethod().ReflectedType.FullName : string.Empty,
 				MethodBase.GetCurrentMethod().Name);
 
@@ -148,7 +148,7 @@ namespace SQPulseBrokerHostService.HostService
 
 			try
 			{
-				logger.LogEnter(enterLogger);
+				logger.LogEnter(methodName);
 
 				// Each call builds a fresh proxy from the "wsHttp" endpoint configuration. It is
 				// closed on success and aborted on error.
@@ -227,7 +227,7 @@ namespace SQPulseBrokerHostService.HostService
 
 				// Close the proxy
 				wcfProxy.Close();
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				return savedItems;
 			}
 			catch (FaultException<SQPulseBrokerHostService.DataServerWCFService.DataServerFault> e)
@@ -239,7 +239,7 @@ namespace SQPulseBrokerHostService.HostService
 				}
 				
 				logger.LogError("[ERROR] [DATASERVER] DataServer Error: Unable to send data to DataServer - " + e.Detail.Message);
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				return dataServerErrorCount;
 			}
 			catch (Exception e)
@@ -250,7 +250,7 @@ namespace SQPulseBrokerHostService.HostService
 				}
 				
 				logger.LogError("[ERROR] [DATASERVER] DataServer Error adding Pulse data. " + e.Message);
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				return dataServerErrorCount;
 			}
 		}
@@ -261,7 +261,7 @@ namespace SQPulseBrokerHostService.HostService
 		/// <returns></returns>
 		public bool updateHubData()
 		{
-			string enterLogger = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
+			string methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
 				MethodBase.GetCurrentMethod().ReflectedType != null ? MethodBase.GetCurrentMethod().ReflectedType.FullName : string.Empty,
 				MethodBase.GetCurrentMethod().Name);
 
@@ -270,7 +270,7 @@ namespace SQPulseBrokerHostService.HostService
 
 			try
 			{
-				logger.LogEnter(enterLogger);
+				logger.LogEnter(methodName);
 
 				// Convert all known hubs to a form suitable for Data Server WCF consumption
 				wcfProxy = new SQPulseBrokerHostService.DataServerWCFService.DataServerWCFServiceClient("wsHttp");
@@ -353,7 +353,7 @@ namespace SQPulseBrokerHostService.HostService
 				logger.LogInfo("[DATASERVER UPDATE HUBS] Total Count: " + outHubDataList.Count);
 				wcfProxy.loadHubs(outHubDataList);
 				wcfProxy.Close();
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				return result;
 			}
 			catch (FaultException<SQPulseBrokerHostService.DataServerWCFService.DataServerFault> e)
@@ -375,7 +375,7 @@ namespace SQPulseBrokerHostService.HostService
 				}
 
 				logger.LogError("[ERROR] [DATASERVER] DataServer Error: " + e);
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				return false;
 			}
 		}
@@ -385,13 +385,13 @@ namespace SQPulseBrokerHostService.HostService
 		/// </summary>
 		public void processData()
 		{
-			string enterLogger = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
+			string methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat,
 				MethodBase.GetCurrentMethod().ReflectedType != null ? MethodBase.GetCurrentMethod().ReflectedType.FullName : string.Empty,
 				MethodBase.GetCurrentMethod().Name);
 
 			try
 			{
-				logger.LogEnter(enterLogger);
+				logger.LogEnter(methodName);
 
 				// Refresh the worker timer interval using the Data Server interval
 				timerIntervalInMilliseconds = (Int32)(MMSECConfiguration.DataServerProcessingIntervalInSeconds * 1000);
@@ -427,7 +427,7 @@ namespace SQPulseBrokerHostService.HostService
 					// Append the status progress log for interactive GUI.
 					Status.LastKnownStatus = "[ERROR] Unable to update Hubs with DataServer";
 					logger.LogError("[ERROR] [DATASERVER] Unable to update Hubs with DataServer");
-					logger.LogExit(enterLogger);
+					logger.LogExit(methodName);
 					return;
 				}	
 
@@ -455,14 +455,14 @@ namespace SQPulseBrokerHostService.HostService
 					Status.LastKnownStatus = "[OK] No data to save in DataServer";
 				}
 
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 			}
 			catch (Exception)
 			{
 				// Append the status progress log for interactive GUI.
 				Status.LastKnownStatus = "[ERROR] General Error";
 
-				logger.LogExit(enterLogger);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}

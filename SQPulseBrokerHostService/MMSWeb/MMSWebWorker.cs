@@ -45,10 +45,10 @@ namespace SQPulseBrokerHostService.MMSWeb
 		public void Initialize(SQPulseBrokerSettings settings, ConcurrentBag<MMSPulseHub> availableHubs, PulseConfig configuration, String webAddress)
 		{
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
-			var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
+			var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
 			try
 			{
-				logger.LogEnter(initMethod);
+				logger.LogEnter(methodName);
 				AvailableHubs = availableHubs;
 				MMSECConfiguration = configuration;
 				// Seconds are scaled to milliseconds and truncated, so 2.5 seconds becomes 2500.
@@ -61,12 +61,12 @@ namespace SQPulseBrokerHostService.MMSWeb
 				// set, the status reports an error and the exception propagates.
 				base.Initialize(settings);
 				Status.LastKnownStatus = "[OK] Initialize success";
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 			}
 			catch (Exception)
 			{
 				Status.LastKnownStatus = "[ERROR] Initialize error";
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}
@@ -77,10 +77,10 @@ namespace SQPulseBrokerHostService.MMSWeb
 		public void RunService()
 		{
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
-			var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
+			var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
 			try
 			{
-				logger.LogEnter(initMethod);
+				logger.LogEnter(methodName);
 
 				// ExitRequested is checked only between cycles, so a stop can wait up to one
 				// processing pass plus one full interval.
@@ -95,11 +95,11 @@ namespace SQPulseBrokerHostService.MMSWeb
 					// Wait for the pre-configured timer interval before processing data again.
 					Thread.Sleep(timerIntervalInMilliseconds);
 				}
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 			}
 			catch (Exception)
 			{
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}
@@ -116,10 +116,10 @@ namespace SQPulseBrokerHostService.MMSWeb
 		public void processData()
 		{
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
-			var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
+			var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
 			try
 			{
-				logger.LogEnter(initMethod);
+				logger.LogEnter(methodName);
 
 				logger.LogInfo("[WEB] MMS Web data processing");
 
@@ -147,7 +147,7 @@ namespace SQPulseBrokerHostService.MMSWeb
                         var errorDescription = "[ERROR] POST of avaialble Hubs failed.";
                         Status.LastKnownStatus = errorDescription;
                         logger.LogError(errorDescription);
-                        logger.LogExit(initMethod);
+                        logger.LogExit(methodName);
                         return;
                     }
                     UpdateAssignedHubs(JsonConvert.DeserializeObject<List<PulseHub>>(postFetchResponse));
@@ -160,20 +160,20 @@ namespace SQPulseBrokerHostService.MMSWeb
 				// Also reached when there is no hub data, so the status reads "[OK]" right after
 				// that error is logged.
 				Status.LastKnownStatus = "[OK]";
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 			}
 			catch (UriFormatException)
 			{
 				Status.LastKnownStatus = "[ERROR] URL Error";
 				logger.LogError("[ERROR] [WEB] Changing current MMSWebAddress from " + MMSWebAddress + " to http://localhost/");
 				MMSWebAddress = "http://localhost/";
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 			}
 			catch (Exception ex)
 			{
 				Status.LastKnownStatus = "[ERROR] General Error";
 				logger.LogError("[ERROR] [WEB] MMSWebWorker Error: ", ex);
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 			}
 		}
 
@@ -184,10 +184,10 @@ namespace SQPulseBrokerHostService.MMSWeb
 		public List<PulseHub> ConvertECHubsToMMSHubs(ConcurrentBag<MMSPulseHub> ecHubs)
 		{
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
-			var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
+			var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
 			try
 			{
-				logger.LogEnter(initMethod);
+				logger.LogEnter(methodName);
 				if (ecHubs == null)
 				{
 					return null;
@@ -217,12 +217,12 @@ namespace SQPulseBrokerHostService.MMSWeb
 					}
 					mmsWebHubs.Add(mmsWebHub);
 				}
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 				return mmsWebHubs;
 			}
 			catch (Exception)
 			{
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}
@@ -235,15 +235,15 @@ namespace SQPulseBrokerHostService.MMSWeb
 		private void UpdateAssignedHubs(List<PulseHub> mmsWebHubs)
 		{
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
-			var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
+			var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
 			try
 			{
-				logger.LogEnter(initMethod);
+				logger.LogEnter(methodName);
 
 				if (mmsWebHubs == null)
 				{
 					logger.LogError("[ERROR] [WEB] mmsWebHubs is null");
-					logger.LogExit(initMethod);
+					logger.LogExit(methodName);
 					return;
 				}
 
@@ -268,11 +268,11 @@ namespace SQPulseBrokerHostService.MMSWeb
 						}
 					}
 				}
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 			}
 			catch (Exception)
 			{
-				logger.LogExit(initMethod);
+				logger.LogExit(methodName);
 				throw;
 			}
 		}

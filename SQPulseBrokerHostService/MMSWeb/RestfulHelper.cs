@@ -109,10 +109,10 @@ namespace SQPulseBrokerHostService.MMSWeb
 	                                 out string responseHeaders, out int responseStatusCode)
 	    {
             var me = MethodBase.GetCurrentMethod().ReflectedType;
-            var initMethod = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
+            var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
             try
             {
-                logger.LogEnter(initMethod);
+                logger.LogEnter(methodName);
                 // All outputs are assigned first, so every exit path, including the null-response
                 // return, leaves them set.
                 recurlyResponse = responseHeaders = String.Empty;
@@ -121,7 +121,7 @@ namespace SQPulseBrokerHostService.MMSWeb
                 {
                     logger.LogMMSWebInfo("[WEB] Unable to process response.");
                     recurlyResponse = "[WEB] Unable to process response.";
-                    logger.LogExit(initMethod);
+                    logger.LogExit(methodName);
                     return;
                 }
                 using (var responseStream = response.GetResponseStream())
@@ -140,11 +140,11 @@ namespace SQPulseBrokerHostService.MMSWeb
                     logger.LogMMSWebInfo("[WEB] RESTful response Status Code: " + responseStatusCode);
                 }
                 else logger.LogMMSWebInfo("[WEB] RESTful NO response");
-                logger.LogExit(initMethod);
+                logger.LogExit(methodName);
             }
             catch (Exception)
             {
-                logger.LogExit(initMethod);
+                logger.LogExit(methodName);
                 throw;
             }
 	    }

@@ -147,10 +147,10 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 var outData = new MMSPulseData();
                 // Locked against UpdateValues, so no reading lands between the copy and the clear.
                 lock (Data)
@@ -171,12 +171,12 @@ namespace SQPulseBrokerHostService.Pulse
                     }
                 }
 
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
                 return outData;
             }
             catch (Exception)
             {
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
                 throw;
             }
         }
@@ -189,21 +189,21 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 if (StreamHandle != null && StreamSubscriptionHandle != null)
                 {
                     StreamHandle.Unsubscribe(StreamSubscriptionHandle);
                     SettingsStreamHandle.Unsubscribe(SettingsStreamSubscriptionHandle);
                 }
                 Subscribed = false;
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception)
             {
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
                 throw;
             }
         }
@@ -216,10 +216,10 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 CriticalTolerance = new SensorTolerance();
                 WarningTolerance = new SensorTolerance();
                 SwingTolerance = new SensorTolerance();
@@ -281,12 +281,12 @@ namespace SQPulseBrokerHostService.Pulse
                 // Must come after both subscription handles exist, since the IsPersisted setter
                 // subscribes them.
                 IsPersisted = true;
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception e)
             {
                 logger.LogError("[PULSE] [ERROR] Error in Sensor Init: " + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
         }
 
@@ -298,19 +298,19 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 var count = Math.Abs(WarningTolerance.LowValue) + Math.Abs(WarningTolerance.HighValue) + Math.Abs(CriticalTolerance.LowValue) +
                             Math.Abs(CriticalTolerance.HighValue) + Math.Abs(SwingTolerance.LowValue) + Math.Abs(SwingTolerance.HighValue);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
                 return (count > 0);
             }
             catch (Exception e)
             {
                 logger.LogError("[PULSE] [ERROR] " + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
 
             return false;
@@ -323,10 +323,10 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 // Limits are requested on demand before a reading is handled; UpdateSettings
                 // delivers them through a callback, so this reading may still be handled before
                 // they arrive.
@@ -338,7 +338,7 @@ namespace SQPulseBrokerHostService.Pulse
                 if (reader == null)
                 {
                     logger.LogError("[PULSE] [ERROR] Sample object is null", null);
-                    logger.LogExit(logFormat);
+                    logger.LogExit(methodName);
                     return;
                 }
 
@@ -380,12 +380,12 @@ namespace SQPulseBrokerHostService.Pulse
                 }
                 logger.LogPulseInfo("[PULSE-DATA] " + Type + " Value (" + Name + "): " + tempData.Value + ", TimeStamp: " + tempData.TimeStamp +
                                             ", Status: " + tempData.Status);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception e)
             {
                 logger.LogError("[PULSE] [ERROR] Error reading Pulse values: " + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
         }
 
@@ -397,14 +397,14 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 if (settings == null)
                 {
                     logger.LogError("[PULSE] [ERROR] Settings Sample object is null", null);
-                    logger.LogExit(logFormat);
+                    logger.LogExit(methodName);
                     return;
                 }
 
@@ -464,12 +464,12 @@ namespace SQPulseBrokerHostService.Pulse
                         logger.LogError("[PULSE] [ERROR] Unknown sensor type " + Type, null);
                         break; 
                 }
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception e)
             {
                 logger.LogError("[PULSE] [ERROR] Error reading Pulse values: " + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
         }
         #endregion
@@ -485,10 +485,10 @@ namespace SQPulseBrokerHostService.Pulse
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 if (Type == "Temperature")
                 {
                     Action<Sample> callbackFunc = (settings) =>
@@ -566,17 +566,17 @@ namespace SQPulseBrokerHostService.Pulse
                     SettingsStreamHandle.GetLatest(callbackFunc);
                 }
 
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (StreamNotFoundException)
             {
                 logger.LogInfo("[PULSE] [SETTINGS NOT FOUND] Sensor settings data not found.");
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception e)
             {
                 logger.LogError("[PULSE] [ERROR] Unable to read Sensor settings." + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
         }
 

@@ -74,10 +74,10 @@ namespace SQPulseBrokerHostService.Pulse.Events
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 StreamHandle = EdgeClientManager.GetStreamRepo().GetStream(Address);
 
                 Action<SubscriptionArgs> callbackFunc = (eventData) =>
@@ -106,11 +106,11 @@ namespace SQPulseBrokerHostService.Pulse.Events
 
                 StreamSubscriptionHandle = new StreamSubscription(SubscriptionRules.Always(), callbackFunc);
                 StreamHandle.Subscribe(StreamSubscriptionHandle);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception)
             {
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
                 throw;
             }
         }
@@ -119,16 +119,16 @@ namespace SQPulseBrokerHostService.Pulse.Events
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 StreamHandle.Unsubscribe(StreamSubscriptionHandle);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception)
             {
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
                 throw;
             }
         }
@@ -142,11 +142,11 @@ namespace SQPulseBrokerHostService.Pulse.Events
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);
             DataServerWCFServiceClient client = null;
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 client = new DataServerWCFServiceClient("wsHttp");
                 List<DataServerWCFService.MMSPulseEvent> dataList = new List<DataServerWCFService.MMSPulseEvent>();
                 DataServerWCFService.MMSPulseEvent aEvent = new DataServerWCFService.MMSPulseEvent()
@@ -162,7 +162,7 @@ namespace SQPulseBrokerHostService.Pulse.Events
                 dataList.Add(aEvent);
                 client.addPulseEvents(ID, dataList);
                 client.Close();
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (FaultException<DataServerFault> e)
             {
@@ -175,7 +175,7 @@ namespace SQPulseBrokerHostService.Pulse.Events
                 if (client != null)
                     client.Abort();
                 logger.LogError("[ERROR] [DATASERVER] DataServer Error: " + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
         }
         
@@ -186,14 +186,14 @@ namespace SQPulseBrokerHostService.Pulse.Events
         {
             var method = MethodBase.GetCurrentMethod();
             var className = method.ReflectedType != null ? method.ReflectedType.FullName : string.Empty;
-            var logFormat = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);            
+            var methodName = string.Format(LogStrings.SQPulseBrokerAPIBaseFormat, className, method.Name);            
             try
             {
-                logger.LogEnter(logFormat);
+                logger.LogEnter(methodName);
                 if (data == null)
                 {
                     logger.LogError("[ERROR] Error - EventStream data was null", null);
-                    logger.LogExit(logFormat);
+                    logger.LogExit(methodName);
                     return;
                 }
                 eventData.EventID = data.GetInt32(0, 0);
@@ -243,12 +243,12 @@ namespace SQPulseBrokerHostService.Pulse.Events
                                          eventData.Param2 + ", " +
                                          eventData.Param3 + "]");
                 logger.LogPulseEventInfo("[PULSE-EVENT] Total Events in the queue: " + eventList.Count);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
             catch (Exception e)
             {
                 logger.LogError("[ERROR] Error - EventStream data could not be read: " + e, null);
-                logger.LogExit(logFormat);
+                logger.LogExit(methodName);
             }
         }
         #endregion
