@@ -42,7 +42,7 @@ namespace SQPulseBrokerHostService.MMSWeb
         {
 			var me = MethodBase.GetCurrentMethod().ReflectedType;
 			var methodName = String.Format(LogStrings.SQPulseBrokerAPIBaseFormat, (me != null) ? (me.FullName) : String.Empty, MethodBase.GetCurrentMethod().Name);
-            string recurlyResponse = null, responseHeaders = null;
+            string responseBody = null, responseHeaders = null;
             int responseStatusCode = 0;
 		    bool returnResult = false;
 			try
@@ -82,9 +82,9 @@ namespace SQPulseBrokerHostService.MMSWeb
                 // false.
                 using (var response = exception.Response)
                 {
-                    this.ProcessResponse(response, out recurlyResponse, out responseHeaders, out responseStatusCode);
+                    this.ProcessResponse(response, out responseBody, out responseHeaders, out responseStatusCode);
                 }
-                fetchResponse = "<!-- " + exception.Message + " -->\r\n\r\n" + recurlyResponse;
+                fetchResponse = "<!-- " + exception.Message + " -->\r\n\r\n" + responseBody;
                 logger.LogError("[ERROR] [WEB] " + exception.Message);
             }
             catch (Exception)
@@ -105,7 +105,7 @@ namespace SQPulseBrokerHostService.MMSWeb
 		    return returnResult;
 		}
 
-	    private void ProcessResponse(WebResponse response, out string recurlyResponse,
+	    private void ProcessResponse(WebResponse response, out string responseBody,
 	                                 out string responseHeaders, out int responseStatusCode)
 	    {
             var me = MethodBase.GetCurrentMethod().ReflectedType;
@@ -115,12 +115,12 @@ namespace SQPulseBrokerHostService.MMSWeb
                 logger.LogEnter(methodName);
                 // All outputs are assigned first, so every exit path, including the null-response
                 // return, leaves them set.
-                recurlyResponse = responseHeaders = String.Empty;
+                responseBody = responseHeaders = String.Empty;
                 responseStatusCode = 0;
                 if (response == null)
                 {
                     logger.LogMMSWebInfo("[WEB] Unable to process response.");
-                    recurlyResponse = "[WEB] Unable to process response.";
+                    responseBody = "[WEB] Unable to process response.";
                     logger.LogExit(methodName);
                     return;
                 }
@@ -129,7 +129,7 @@ namespace SQPulseBrokerHostService.MMSWeb
                     // Reads the body as UTF-8, the encoding of JSON.
                     using (var reader = new StreamReader(responseStream, Encoding.UTF8))
                     {
-                        recurlyResponse = reader.ReadToEnd().Trim();
+                        responseBody = reader.ReadToEnd().Trim();
                     }
                 }
                 responseHeaders = response.Headers.ToString();

@@ -466,7 +466,7 @@ namespace SQPulseBrokerHostService.Pulse
                     // Reset each cycle, so the event stream count holds what arrived since the
                     // previous pass.
                     hub.EventStream.DataCount = 0;
-                    int hubDC = 0;
+                    int hubDataCount = 0;
                     foreach (MMSPulseSensor sensor in hub.Sensors)
                     {
                         if(!sensor.SettingsValid())
@@ -476,7 +476,7 @@ namespace SQPulseBrokerHostService.Pulse
                         }
                         //Add to the total
                         totalHubDataCount += sensor.DataCount;
-                        hubDC += sensor.DataCount;
+                        hubDataCount += sensor.DataCount;
                         this.logger.LogInfo("[PULSE] [TOTAL SENSOR DATA RECEIVED] Hub: " + hub.Name + ", Sensor: " + sensor.Type + ", Data: " + sensor.DataCount);
                         // Counts are per cycle: read, logged and then cleared.
                         sensor.DataCount = 0;
@@ -496,7 +496,7 @@ namespace SQPulseBrokerHostService.Pulse
 
                         }
                     }
-                    this.logger.LogInfo("[PULSE] [TOTAL HUB DATA RECEIVED] Hub: " + hub.Name + ", Data: " + hubDC);
+                    this.logger.LogInfo("[PULSE] [TOTAL HUB DATA RECEIVED] Hub: " + hub.Name + ", Data: " + hubDataCount);
 
                 }
                 this.logger.LogInfo("[PULSE] [TOTAL DATA RECEIVED FOR ALL HUBS] " + totalHubDataCount);
@@ -854,7 +854,7 @@ namespace SQPulseBrokerHostService.Pulse
                 List<MMSStreamMetadata> PulseConfig = new List<MMSStreamMetadata>();
 
                 //Temperature
-                MMSStreamMetadata replay_stream = new MMSStreamMetadata()
+                MMSStreamMetadata temperature_stream = new MMSStreamMetadata()
                 {
                     Name = "temp_sensor_1",
                     Group = "PULSE_DATA",
@@ -864,10 +864,10 @@ namespace SQPulseBrokerHostService.Pulse
                     SettingsGroup = "PULSE_SETTINGS",
                     SettingType = "TempSensorSettings",
                 };
-                PulseConfig.Add(replay_stream);
+                PulseConfig.Add(temperature_stream);
 
 
-                MMSStreamMetadata seq_stream = new MMSStreamMetadata()
+                MMSStreamMetadata humidity_stream = new MMSStreamMetadata()
                 {
                     Name = "humidity_sensor_1",
                     Group = "PULSE_DATA",
@@ -877,7 +877,7 @@ namespace SQPulseBrokerHostService.Pulse
                     SettingsGroup = "PULSE_SETTINGS",
                     SettingType = "HumiditySensorSettings",
                 };
-                PulseConfig.Add(seq_stream);
+                PulseConfig.Add(humidity_stream);
 
                 //Accel 1
                 MMSStreamMetadata accel_stream_1 = new MMSStreamMetadata()
@@ -979,10 +979,10 @@ namespace SQPulseBrokerHostService.Pulse
 
 
                     //Finally we can add the streams to the groups
-                    Stream stream1 = streamGroup.AddStream(s.Name, stream);
+                    Stream addedStream = streamGroup.AddStream(s.Name, stream);
                     // The original stream and sensorSettings objects go to the sensor below, while
-                    // stream1 and stream2 are the ones the proxies are bound to.
-                    Stream stream2 = settingsGroup.AddStream(s.SettingsName, sensorSettings);
+                    // addedStream and addedSettingsStream are the ones the proxies are bound to.
+                    Stream addedSettingsStream = settingsGroup.AddStream(s.SettingsName, sensorSettings);
 
                     //Setup the proxy fors the sensor values to publish
                     //This is where the hubs will push their values so the app can consume with a subscription handle
@@ -990,9 +990,9 @@ namespace SQPulseBrokerHostService.Pulse
                     string streamAddress = hubID + "." + s.Group + "." + s.Name;
                     string streamAddressSettings = hubID + "." + s.SettingsGroup + "." + s.SettingsName;
                     logger.LogInfo("[PULSE] Setting up proxy for stream: " + streamAddress);
-                    InitializeProxy(streamAddress, stream1);
+                    InitializeProxy(streamAddress, addedStream);
                     logger.LogInfo("[PULSE] Setting up proxy for settings: " + streamAddressSettings);
-                    InitializeProxy(streamAddressSettings, stream2);
+                    InitializeProxy(streamAddressSettings, addedSettingsStream);
 
                     //Create the sensor data to be used by the broker
                     logger.LogInfo("[PULSE] Searching for Sensor GUID for Hub " + pulseHub.Name + ", Sensor Type " + s.UserType);
