@@ -329,7 +329,7 @@ namespace SQPulseBrokerHostService.Pulse
                 // Initialize pulse config
                 PulseConfig = getStreamMetadata();
 
-                // Initialize the BeatHeart to receive data from Hubs
+                // Initialize the HeartBeat to receive data from Hubs
                 InitializeHeartBeat();
 
                 // Parse hub data
